@@ -56,7 +56,7 @@ namespace GameLauncher
         }
 
         //设置下载和解压地址
-        private String m_remoteRoot = "http://qindata.example/release/norvefenWindows_package/";//模拟远程网盘根目录
+        private String m_remoteRoot = "https://qindata.example/release/norvefenWindows_package/";//模拟远程网盘根目录
         private String m_remoteSetting = "versionInfo.json";//模拟远程网盘配置文件
         private String m_removeMainZip = "";//远程网盘主压缩文件
         private String m_runtimePath = "D:/Qin/NorveFen/runtime/";//模拟客户端运行目录
@@ -274,6 +274,10 @@ namespace GameLauncher
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
 		{
 			this.InitPaths();
+            if (String.IsNullOrEmpty(m_removeMainZip))
+            {
+                return;//远程配置获取失败
+            }
             m_fgFullWidth = 493;
             this.bar_fg.Width = 0;
             m_fProgress = 0;
@@ -352,6 +356,7 @@ namespace GameLauncher
             
             if (m_mainZipLoaded){
                 FileStream file = File.Create(m_savePath + ".done");
+                file.Close();
                 m_showTimer.Stop();
                 StartGame();
                 return;
@@ -445,7 +450,7 @@ namespace GameLauncher
             }
             try
             {
-                FileStream cfsr = new FileStream(@"D:\Qin\NorveFen\runtime\norvefen.bin", FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite);
+                FileStream cfsr = new FileStream(@"D:\Qin\NorveFen\runtime\norvefen.bin", FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
                 string str = "agent_id=" + agent + ",place_id=" + place;
                 byte[] contents = System.Text.Encoding.UTF8.GetBytes(str);
                 cfsr.Write(contents, 0, contents.Length);
@@ -640,7 +645,10 @@ namespace GameLauncher
 
         public static System.Windows.Media.Imaging.BitmapImage BitmapImageFromText(String strText, System.Drawing.Font fnt, System.Drawing.Color clrFore, System.Drawing.Color clrBack, int blurAmount = 5)
         {
-            return BitmapToBitmapImage(ImageFromText(strText, fnt, clrFore, clrBack, blurAmount));
+            using (System.Drawing.Bitmap bitmap = ImageFromText(strText, fnt, clrFore, clrBack, blurAmount))
+            {
+                return BitmapToBitmapImage(bitmap);
+            }
         }
     }
 }
