@@ -58,7 +58,7 @@ namespace GameLauncher
         //设置下载和解压地址
         private String m_remoteRoot = "https://qindata.example/release/norvefenWindows_package/";//模拟远程网盘根目录
         private String m_remoteSetting = "versionInfo.json";//模拟远程网盘配置文件
-        private String m_removeMainZip = "";//远程网盘主压缩文件
+        private String m_remoteMainZip = "";//远程网盘主压缩文件
         private String m_runtimePath = "D:/Qin/NorveFen/runtime/";//模拟客户端运行目录
         private String m_mainZipName = "";//客户端主压缩文件
         private String m_exePath = "slgGame.exe";//客户端启动地址
@@ -153,7 +153,7 @@ namespace GameLauncher
             m_mainZipName = versionInfo.name;
             md5 = versionInfo.md5;
             version = versionInfo.version;
-			m_removeMainZip = m_remoteRoot + m_mainZipName;
+			m_remoteMainZip = m_remoteRoot + m_mainZipName;
 			m_curPath = m_runtimePath;
             if (Directory.Exists(m_runtimePath) == false)
             {
@@ -264,7 +264,7 @@ namespace GameLauncher
         private void StartDL()
         {
             DLHttpWebBreakPointHandler dlDLHttpWebBreakPointHandler = new DLHttpWebBreakPointHandler();
-            dlDLHttpWebBreakPointHandler.DoWork(0, m_removeMainZip, m_savePath, __OnDLProgress, __OnDLComplete);
+            dlDLHttpWebBreakPointHandler.DoWork(0, m_remoteMainZip, m_savePath, __OnDLProgress, __OnDLComplete);
             m_showTimer = new DispatcherTimer();
             m_showTimer.Tick += new EventHandler(OnTimeLoadData);
             m_showTimer.Interval = new TimeSpan(0, 0, 0, 0, 10);
@@ -274,7 +274,7 @@ namespace GameLauncher
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
 		{
 			this.InitPaths();
-            if (String.IsNullOrEmpty(m_removeMainZip))
+            if (String.IsNullOrEmpty(m_remoteMainZip))
             {
                 return;//远程配置获取失败
             }
