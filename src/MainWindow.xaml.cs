@@ -263,8 +263,8 @@ namespace GameLauncher
         }
         private void StartDL()
         {
-            DLHttpWebBreakPointHandler dlDLHttpWebBreakPointHandler = new DLHttpWebBreakPointHandler();
-            dlDLHttpWebBreakPointHandler.DoWork(0, m_remoteMainZip, m_savePath, __OnDLProgress, __OnDLComplete);
+            DLHttpWebBreakPointHandler breakPointHandler = new DLHttpWebBreakPointHandler();
+            breakPointHandler.DoWork(0, m_remoteMainZip, m_savePath, __OnDLProgress, __OnDLComplete);
             m_showTimer = new DispatcherTimer();
             m_showTimer.Tick += new EventHandler(OnTimeLoadData);
             m_showTimer.Interval = new TimeSpan(0, 0, 0, 0, 10);
@@ -330,8 +330,8 @@ namespace GameLauncher
                 tipsId++;
                 if (timeStamp == 0)
                 {
-                    Random volume = new Random();
-                    tipsId = volume.Next(0, 12);
+                    Random random = new Random();
+                    tipsId = random.Next(0, 12);
                 }
                 tipsId %= 13;
                 timeStamp = currentTime;
@@ -393,7 +393,7 @@ namespace GameLauncher
         }
 
         /// <summary>
-        /// 和解进度相关的回调辅助处理
+        /// 解压进度相关的回调辅助处理
         /// </summary>
         private void __OnZDProgress(long fProgress)
         {
@@ -468,17 +468,17 @@ namespace GameLauncher
         private void CreateUninstallerRegistry()
         {
             Thread threadUninstallerRegistry = new Thread(() => {
-                RegistryKey currentUser = Microsoft.Win32.Registry.LocalMachine;
-                RegistryKey microsoftWindows = currentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall", true);
-                RegistryKey subKey = microsoftWindows.CreateSubKey("QinNorveFen");
+                RegistryKey localMachine = Microsoft.Win32.Registry.LocalMachine;
+                RegistryKey uninstallKey = localMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall", true);
+                RegistryKey subKey = uninstallKey.CreateSubKey("QinNorveFen");
                 subKey.SetValue("DisplayName", "大秦帝国之帝国烽烟", RegistryValueKind.String);
                 subKey.SetValue("UninstallString", @"D:\Qin\NorveFen\runtime\uninstaller.exe uninstall", RegistryValueKind.String);//卸载对应文件执行路径
                 subKey.SetValue("DisplayIcon", @"D:\Qin\NorveFen\runtime\uninstaller.exe", RegistryValueKind.String);//程序图标
                 subKey.SetValue("DisplayVersion", version, RegistryValueKind.String);//显示版本号
                 subKey.SetValue("Publisher", "Example Games Ltd.", RegistryValueKind.String);//发行商
                 subKey.Close();
-                string[] folds = microsoftWindows.GetSubKeyNames();
-                currentUser.Close();
+                string[] folds = uninstallKey.GetSubKeyNames();
+                localMachine.Close();
             });
             threadUninstallerRegistry.Start();
         }
