@@ -168,8 +168,6 @@ namespace GameLauncher
 			m_savePath = m_savePath + m_mainZipName;
 			m_markPath = m_savePath;
 			m_workpath = m_runtimePath;
-			System.Drawing.Color fgcolor = System.Drawing.ColorTranslator.FromHtml("#66200e");
-			System.Drawing.Color labelcolor = System.Drawing.ColorTranslator.FromHtml("#ffffff");
         }
 
         // 埋点统计
@@ -333,7 +331,7 @@ namespace GameLauncher
                     Random random = new Random();
                     tipsId = random.Next(0, 12);
                 }
-                tipsId %= 13;
+                tipsId %= m_tipsText.Length;
                 timeStamp = currentTime;
             }
 
@@ -378,8 +376,6 @@ namespace GameLauncher
             else{
                 System.Drawing.Color fgcolor_ = System.Drawing.ColorTranslator.FromHtml("#383838");
                 System.Drawing.Color colorFore_ = System.Drawing.ColorTranslator.FromHtml("#ffffff");
-
-                System.Drawing.ColorTranslator.FromHtml("#d13912");
 
                 int nValue = (int)(m_fProgress * 100);
                 this.bar_fg.Width = m_fgFullWidth * m_fProgress;
@@ -477,7 +473,6 @@ namespace GameLauncher
                 subKey.SetValue("DisplayVersion", version, RegistryValueKind.String);//显示版本号
                 subKey.SetValue("Publisher", "Example Games Ltd.", RegistryValueKind.String);//发行商
                 subKey.Close();
-                string[] folds = uninstallKey.GetSubKeyNames();
                 localMachine.Close();
             });
             threadUninstallerRegistry.Start();
