@@ -4,14 +4,6 @@
 namespace IWshRuntimeLibrary
 {
     /// <summary>
-    /// WScript.Shell 对象
-    /// </summary>
-    public interface WshShell
-    {
-        object CreateShortcut(string PathLink);
-    }
-
-    /// <summary>
     /// 快捷方式（.lnk）对象
     /// </summary>
     public interface WshShortcut
