@@ -391,9 +391,9 @@ namespace GameLauncher
         /// <summary>
         /// 解压进度相关的回调辅助处理
         /// </summary>
-        private void __OnZDProgress(long fProgress)
+        private void __OnZDProgress(long lProgress)
         {
-            m_zdProgress = fProgress;
+            m_zdProgress = lProgress;
             
         }
 
